@@ -104,6 +104,11 @@ public partial class ArenaWindow: Gtk.Window
 		return point;
 	}
 	
+	private PointD[] ConvertPoint(Vector2D[] v)
+	{
+		return Array.ConvertAll<Vector2D, PointD>(v, ConvertPoint);
+	}
+	
 	private void DrawBody(Body b, Cairo.Context g)
 	{	
 		Cairo.PointD point;

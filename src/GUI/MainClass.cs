@@ -39,6 +39,7 @@ namespace GUI
 				// No robot is loaded if every argument fails, and the match then starts with an
 				// empty array.
 				OnStart(null, new StartMatchEventArgs(Robots.ToArray()));
+				Application.Run ();
 			}
 			else
 			{

@@ -16,6 +16,9 @@ namespace GUI
 		{
 			Build();
 			NodeView robotView = new NodeView(Store);
+			// GTK# 2.12's NodeView(NodeStore) constructor leaves the view without a model; the
+			// property sets it.
+			robotView.NodeStore = Store;
 			this.hbox2.Add(robotView);
 	        robotView.AppendColumn ("RobotID", new CellRendererText (), "text", 0);
 	        robotView.AppendColumn ("Name", new CellRendererText (), "text", 1);
@@ -40,7 +43,9 @@ namespace GUI
 		
 		protected virtual void OnButton12Clicked (object sender, System.EventArgs e)
 		{
-			foreach(string file in filechooserwidget3.Filenames)
+			// The chooser picks one file at a time; GTK# 2.12's Filenames list frees its strings twice
+			// when finalized and aborts the program, so the single Filename is read.
+			foreach(string file in new string[] { filechooserwidget3.Filename })
 			{
 				string name, version, author, authorEmail, robotfile;
 				try
@@ -64,7 +69,7 @@ namespace GUI
     /// <summary>
     /// A flat list: nodes have no children.
     /// </summary>
-    [NodeTree(ListOnly=true)]
+    [TreeNode(ListOnly=true)]
     public class RobotList : Gtk.TreeNode
     {
     	int id;

@@ -180,7 +180,7 @@ namespace BattleBots
 		public void Stop()
 		{
 			m_Stopping.Set();
-			if (m_Thread != null && m_Thread != Thread.CurrentThread)
+			if (m_Thread != null)
 				m_Thread.Join();
 			m_Thread = null;
 		}

@@ -38,14 +38,17 @@ public partial class ArenaWindow: Gtk.Window
 	}
 
 	/// <summary>
-	/// Appends one scan to each of the four parallel lists, without taking syncRoot.
+	/// Appends one scan to each of the four parallel lists, under syncRoot.
 	/// </summary>
 	void onScan(object Sender, ScanEventArgs e)
 	{
-		m_ScanCenter.Add(ConvertPoint(e.Position));
-		m_ScanAngle.Add(e.Angle);
-		m_ScanWidth.Add(e.ScanWidth);
-		m_TimeRemain.Add(e.ScanTime);
+		lock(syncRoot)
+		{
+			m_ScanCenter.Add(ConvertPoint(e.Position));
+			m_ScanAngle.Add(e.Angle);
+			m_ScanWidth.Add(e.ScanWidth);
+			m_TimeRemain.Add(e.ScanTime);
+		}
 	}
 	
 	void onUpdate(object sender, ArenaUpdatedEventArgs e)

@@ -14,7 +14,10 @@ namespace GUI
 		static ArenaWindow win;
 		public static void Main(string[] args)
 		{
+			// The redraw thread takes GTK's lock, which the main loop releases while it waits.
+			Gdk.Threads.Init();
 			Application.Init ();
+			Gdk.Threads.Enter();
 			// With robot files on the command line the match starts at once and the selection
 			// window is skipped.
 			if(args.Length > 0)
@@ -48,6 +51,7 @@ namespace GUI
 				win.Show ();
 				Application.Run ();
 			}
+			Gdk.Threads.Leave();
 		}
 		
 		private static void OnStart(object sender, StartMatchEventArgs e)
@@ -68,11 +72,17 @@ namespace GUI
 			Console.WriteLine("Started");
 			while(win.Running)
 			{
-				// Forces a redraw of the whole window about every 60 ms until the arena stops.
-				int width = 0;
-				int height = 0;
-				win.GetSize(out width, out height);
-				win.Draw (new Gdk.Rectangle(0, 0, width, height));
+				// Forces a redraw of the whole window about every 60 ms until the arena stops, under
+				// GTK's lock, and skips a window closed meanwhile.
+				Gdk.Threads.Enter();
+				if(win.Running)
+				{
+					int width = 0;
+					int height = 0;
+					win.GetSize(out width, out height);
+					win.Draw (new Gdk.Rectangle(0, 0, width, height));
+				}
+				Gdk.Threads.Leave();
 				Thread.Sleep(60);
 			}
 		}

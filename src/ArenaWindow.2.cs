@@ -133,7 +133,7 @@ public partial class ArenaWindow: Gtk.Window
 		
 			if((BodyType)b.Tags["type"] == BodyType.Robot)
 		{			
-			g.Color = new Cairo.Color(50, 50, 50);
+			g.Color = new Cairo.Color(0.5, 0.5, 0.5);
 			float turretPos = (float)b.Tags["turret"];
 			g.MoveTo(0,0);
 			// Draws the turret as a 15-unit line from the body centre at the turret angle,

@@ -62,11 +62,11 @@ namespace GUI
 				win.Field.AddRobot(R);
 				
 			// The redraw loop runs on its own thread so Main and the GTK loop are not blocked.
-			Thread t = new Thread(new ThreadStart(Blarg));
+			Thread t = new Thread(new ThreadStart(RedrawLoop));
 			t.Start();
 		}
 		
-		static void Blarg()
+		static void RedrawLoop()
 		{
 			win.Start();
 			Console.WriteLine("Started");

@@ -211,9 +211,7 @@ public partial class ArenaWindow: Gtk.Window
 					Console.Clear();
 					foreach(Body b in m_Bodies)
 					{	
-						// This reads the type tag as a byte, while DrawBody casts the same tag to
-						// BodyType; robots match when the value is 1.
-						if((byte)b.Tags["type"] == 1)
+						if((BodyType)b.Tags["type"] == BodyType.Robot)
 						{
 							Console.WriteLine("\t\t*ROBOT #" + b.ID);
 							Console.WriteLine("\t\t   Name: " + (b.Tags["name"] ?? ""));

@@ -103,8 +103,7 @@ public partial class ArenaWindow: Gtk.Window
 	
 	private PointD ConvertPoint(Vector2D v)
 	{
-		PointD point = new PointD(v.X, v.Y);
-		return point;
+		return new PointD(v.X, v.Y);
 	}
 	
 	private PointD[] ConvertPoint(Vector2D[] v)

@@ -156,9 +156,9 @@ public partial class ArenaWindow: Gtk.Window
 		g.Rotate(angle);
 		// The arc radius shrinks as the scan widens: a width of 1 radian gives 500/(0.5*pi), about
 		// 318 units.
-		float BoxSize = 500/(scanWidth/2 * MathHelper.Pi);
-		g.LineTo( new PointD( MathHelper.Cos(scanWidth/2)*BoxSize, MathHelper.Sin(scanWidth/2)*BoxSize));
-		g.ArcNegative(0, 0, BoxSize, scanWidth/2, -scanWidth/2);
+		float radius = 500/(scanWidth/2 * MathHelper.Pi);
+		g.LineTo( new PointD( MathHelper.Cos(scanWidth/2)*radius, MathHelper.Sin(scanWidth/2)*radius));
+		g.ArcNegative(0, 0, radius, scanWidth/2, -scanWidth/2);
 		g.LineTo(0,0);
 		g.ClosePath();
 		
